@@ -1,0 +1,4 @@
+public class foodPickUp : pickUpItem
+{
+    public bool isMoveToPlayer;
+}
