@@ -530,7 +530,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
                         {
                             obj.SetActive(false);
                         }
-                        else
+                        else if(obj.GetComponent<enemyController>().mass>mass)
                         {
                             gameObject.SetActive(false);
                         }
