@@ -66,9 +66,10 @@ public class enemyController : Photon.MonoBehaviour, IPunObservable
         float nearDistance=float.MaxValue;
         foreach(GameObject food in GameObject.FindGameObjectsWithTag("food"))
         {
-            if(Vector3.Distance(transform.position,food.transform.position)<nearDistance)
+            float distance=Vector3.Distance(transform.position,food.transform.position);
+            if(distance<nearDistance)
             {
-                nearDistance=Vector3.Distance(transform.position,food.transform.position);
+                nearDistance=distance;
                 nearObj=food;
             }
         }
