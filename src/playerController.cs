@@ -580,7 +580,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
         }
 
         //Logic for single mode
-        if(GameManager.isOfflineMode || GameManager.isForceOfflineMode)
+        else if(GameManager.isOfflineMode || GameManager.isForceOfflineMode)
         {
             setPlayerValues(massValue,obj);
         }

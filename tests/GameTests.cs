@@ -216,6 +216,10 @@ public class GameTests
         Host.Step(800);
         Assert.Equal(200f,spin(scene.piece(0)));
         Assert.True(scene.foods[0].activeSelf && scene.coins[0].activeSelf && scene.boosters[0].activeSelf);
+
+        GameManager.isForceOfflineMode=true;
+        Scene.touch(scene.player,scene.foods[1]);
+        Assert.Equal("2",text(scene.piece(0).playerMassTxtObj));
     }
 
     [Fact]
