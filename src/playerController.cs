@@ -42,7 +42,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
         setFidgetToNormalSpeed=false;
         speedValue=5f;
         speedOfFidget=GameManager.mee.fidgetInitialSpeed;
-        transform.gameObject.transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
+        transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
 
         PhotonView photonView=gameObject.GetComponent<PhotonView>();
         if(photonView!=null)
@@ -151,7 +151,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
                     finalSpeed=100f/speedValue;
                     
                     Vector2 touchPos=new Vector2(Virtualjoystick.mee.Horizontal(),Virtualjoystick.mee.Vertical());
-                    transform.parent.transform.Translate(new Vector3(touchPos.x*5/finalSpeed,touchPos.y*5/finalSpeed,0));
+                    transform.parent.Translate(new Vector3(touchPos.x*5/finalSpeed,touchPos.y*5/finalSpeed,0));
                 }
                 else
                 {
@@ -176,7 +176,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
                         if(speedOfFidget>GameManager.mee.fidgetInitialSpeed)
                         {
                             speedOfFidget--;
-                            transform.gameObject.transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
+                            transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
                         }
             }
         }
@@ -256,7 +256,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
             {
                 speedOfFidget+=500;
             }
-            transform.gameObject.transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
+            transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
             CancelInvoke("resetFidgetSpeed");
             setFidgetToNormalSpeed=false;
             Invoke("resetFidgetSpeed",10f);
@@ -759,7 +759,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
         
         playerView.gameObject.GetComponent<playerController>().speedOfFidget=speedValue;
 
-        playerView.gameObject.transform.gameObject.transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedValue;
+        playerView.transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedValue;
         
         if(playerViewID== gameObject.GetComponent<PhotonView>().viewID && gameObject.GetComponent<PhotonView>().isMine)
         {
@@ -907,7 +907,7 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
             mass = (int)stream.ReceiveNext();
             setPlayerMass();
             setScaleValue();
-            transform.gameObject.transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
+            transform.GetChild(0).gameObject.GetComponent<loopRotate>().speed=speedOfFidget;
             transform.localScale=remoteScale;
             if(firstTime)
             {
@@ -917,11 +917,11 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
                 firstTime=false;
                 if(fidgetIndex>=0 && fidgetIndex<GameManager.mee.fidgetImgs.Length)
                 {
-                    transform.gameObject.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite=GameManager.mee.fidgetImgs[fidgetIndex];
+                    transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite=GameManager.mee.fidgetImgs[fidgetIndex];
                 }
                 if(fidgetIndex>=0 && fidgetIndex<GameManager.mee.fidgetHeadImgs.Length)
                 {
-                    transform.gameObject.transform.GetChild(1).gameObject.GetComponent<SpriteRenderer>().sprite=GameManager.mee.fidgetHeadImgs[fidgetIndex];
+                    transform.GetChild(1).gameObject.GetComponent<SpriteRenderer>().sprite=GameManager.mee.fidgetHeadImgs[fidgetIndex];
                 }
                 setPlayerName();
             }
