@@ -738,7 +738,6 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
     [PunRPC]
     public void CoinPickup(int playerViewID)
     {
-        PhotonView playerView = PhotonView.Find(playerViewID);
         if(playerViewID== gameObject.GetComponent<PhotonView>().viewID && gameObject.GetComponent<PhotonView>().isMine)
         {
             StoreManager.AddCoins(25);
@@ -773,7 +772,6 @@ public class playerController : Photon.MonoBehaviour, IPunObservable
     public void PunPickup(int playerViewID,int foodViewID,int massValue,float playerSclaleValue)
     {
         PhotonView playerView = PhotonView.Find(playerViewID);
-        PhotonView foodView = PhotonView.Find(foodViewID);
         playerView.gameObject.GetComponent<playerController>().mass=massValue;
         playerView.gameObject.GetComponent<playerController>().defalutScaleValue=playerSclaleValue;
         playerView.gameObject.GetComponent<playerController>().setPlayerValueMultiPlayer();
