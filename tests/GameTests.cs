@@ -1,4 +1,4 @@
-// One test a job of the round, through the example's scene and the host's loop, then the rules they rest on.
+// Each part of a round, played through the example's scene and the host's loop, then the rules it rests on.
 // The game's state is static, so the tests run one at a time.
 using System.Linq;
 using UnityEngine;
